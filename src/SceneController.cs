@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VoxelBusters.DesignPatterns;
-using VoxelBusters.NativePlugins;
 
 /// <summary>
 /// Keeps its own scene loaded and loads the others additively on top, fading a canvas over every

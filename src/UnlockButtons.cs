@@ -2,7 +2,6 @@ using Firebase.Analytics;
 using SmartLocalization;
 using Stores;
 using UnityEngine;
-using VoxelBusters.AssetStoreProductUtilities;
 using VoxelBusters.DesignPatterns;
 
 /// <summary>

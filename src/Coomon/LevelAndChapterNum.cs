@@ -1,0 +1,11 @@
+using System;
+
+namespace Coomon
+{
+    [Serializable]
+    public struct LevelAndChapterNum
+    {
+        public int LevelNum;
+        public int ChapterNum;
+    }
+}
