@@ -43,6 +43,8 @@ public class GameManager : MonoBehaviour
         // second manager.
         if (Instance == null) Instance = this;
         else if (Instance != this) Destroy(gameObject);
+
+        IsGenerationRoom = SceneManager.GetActiveScene().name == Tags.SCENE_GENERATION_ROOM;
     }
 
     void Start () 
