@@ -12,7 +12,7 @@ namespace Water
     {
         // A vertex this near a connector, across the mesh, belongs to it; bands are this wide.
         private const float connectorReach = 0.05f;
-        private const float bandWidth = 0.25f;
+        private const float bandWidth = 0.2f;
 
         private Vector3[] restVertices;
         private Vector3[] connectorPoints;

@@ -309,22 +309,16 @@ namespace Water
 				}
 			}
 
-			// Walks every vertex of every group; i is held back until k reaches the end of the
-			// group.
-			for (int i = 0, k = 0; i < vertexGroups.Length; i++)
+			// Walks every vertex of every group, then writes the mesh back so a fill that follows
+			// starts from the drained heights.
+			for (int i = 0; i < vertexGroups.Length; i++)
 			{
-				vertices[vertexGroups[i][k]].y = 0;
-				if (k == vertexGroups[i].Length - 1)
+				for (int k = 0; k < vertexGroups[i].Length; k++)
 				{
-					k = 0;
+					vertices[vertexGroups[i][k]].y = 0;
 				}
-				else
-				{
-					i -= 1;
-				}
-				i += 1;
-                k += 1;
 			}
+			mesh.vertices = vertices;
 		}
 
 		public float[] waterLevelPerConnector = new float[4];
