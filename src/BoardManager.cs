@@ -357,8 +357,8 @@ public class BoardManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets each cell's first child and grandchild rotation and marks the shape as not yet
-    /// turned.
+    /// Resets each cell's first child and grandchild rotation and marks a turnable shape as not
+    /// yet turned; border shapes (the source and the exit) have no such mark.
     /// </summary>
     public void Restart()
     {
@@ -369,7 +369,7 @@ public class BoardManager : MonoBehaviour
                 var shape = boardCellList[i].transform.GetChild(0);
                 shape.localEulerAngles = Vector3.zero;
                 shape.transform.GetChild(0).localEulerAngles = Vector3.zero;
-                shape.GetComponent<Shape>().initialState = true;
+                if (shape.GetComponent<Shape>() != null) shape.GetComponent<Shape>().initialState = true;
             }
         }
     }
