@@ -103,9 +103,8 @@ public class ChapterIndicators : MonoBehaviour
 
 
         Vector3 to = transform.localPosition;
-        // Uses the world x of the indicator, while the animated path uses its local x; the two
-        // only agree when the strip's parent has no offset or scale.
-        to.x = originalPos.x - indicators[chapter].transform.position.x;
+        // Uses the local x of the indicator, as the animated path does.
+        to.x = originalPos.x - indicators[chapter].transform.localPosition.x;
         transform.localPosition = to;
     }
 
