@@ -25,6 +25,8 @@ public class AdManager : MonoBehaviour
     {
         // Nothing is set up or requested until remote config reports a successful fetch.
         FirebaseRC.FetchCompleteSuccess += OnFetchCompleteSuccess;
+        // The banner comes with every level loaded from the menu.
+        LevelLoader.Instance.LevelSceneLoadedEvent += StartGame;
     }
 
     private void OnFetchCompleteSuccess()
