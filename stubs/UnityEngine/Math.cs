@@ -136,35 +136,35 @@ namespace UnityEngine
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
         }
 
+        // Unity's order (z, then x, then y), read off the rotation matrix in double precision and
+        // rounded to 1e-4 degrees, so quarter turns read back whole.
         public Vector3 eulerAngles
         {
             get
             {
-                Vector3 right = this * Vector3.right, up = this * Vector3.up, forward = this * Vector3.forward;
-                // Rotation matrix columns are right, up, forward; m12 = -sin(x).
-                float m12 = forward.y;
-                float ex = (float)(Math.Asin(Mathf.Clamp(-m12, -1, 1)) * 180 / Math.PI);
-                float ey, ez;
-                if (Math.Abs(m12) < 0.9999f)
+                double qx = x, qy = y, qz = z, qw = w;
+                double m00 = 1 - 2 * (qy * qy + qz * qz), m02 = 2 * (qx * qz + qy * qw);
+                double m10 = 2 * (qx * qy + qz * qw), m11 = 1 - 2 * (qx * qx + qz * qz), m12 = 2 * (qy * qz - qx * qw);
+                double m20 = 2 * (qx * qz - qy * qw), m22 = 1 - 2 * (qx * qx + qy * qy);
+                double ex = Math.Asin(Math.Max(-1, Math.Min(1, -m12))), ey, ez;
+                if (Math.Abs(m12) < 0.99999)
                 {
-                    ey = (float)(Math.Atan2(forward.x, forward.z) * 180 / Math.PI);
-                    ez = (float)(Math.Atan2(right.y, up.y) * 180 / Math.PI);
+                    ey = Math.Atan2(m02, m22);
+                    ez = Math.Atan2(m10, m11);
                 }
                 else
                 {
-                    ey = (float)(Math.Atan2(-right.z, right.x) * 180 / Math.PI);
+                    ey = Math.Atan2(-m20, m00);
                     ez = 0;
                 }
                 return new Vector3(Normalize(ex), Normalize(ey), Normalize(ez));
             }
         }
 
-        private static float Normalize(float angle)
+        private static float Normalize(double radians)
         {
-            angle %= 360f;
-            if (angle < 0)
-                angle += 360f;
-            return angle >= 359.9995f ? 0 : angle;
+            double angle = Math.Round(radians * 180 / Math.PI, 4) % 360;
+            return (float)(angle < 0 ? angle + 360 : angle);
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
