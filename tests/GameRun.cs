@@ -28,6 +28,17 @@ namespace Tests
         }
 
         /// <summary>
+        /// A later start, on a data folder that has had its first start: the menu opens.
+        /// </summary>
+        public static GameRun AtMenu()
+        {
+            GameRun run = new GameRun();
+            PlayerPrefs.SetInt(Tags.FIRST_START, 0);
+            run.Do("wait 2");
+            return run;
+        }
+
+        /// <summary>
         /// A new start of the program on the same data folder.
         /// </summary>
         public void Start(string firstScene = "Main", string level = "Level_0_1")
@@ -49,6 +60,37 @@ namespace Tests
             int from = Lines.Count + 1;
             Commands.Run(command);
             return Lines.Skip(from).ToList();
+        }
+
+        // The turns that solve each level: cell x, z and how many quarter turns.
+        private static readonly Dictionary<string, int[][]> solutions = new Dictionary<string, int[][]>
+        {
+            { "0_0", new[] { new[] { 3, 0, 1 } } },
+            { "0_1", new[] { new[] { 0, 0, 1 }, new[] { 1, 0, 1 }, new[] { 2, 1, 1 }, new[] { 3, 2, 2 } } },
+            { "0_2", new[] { new[] { 0, 1, 3 }, new[] { 1, 2, 1 }, new[] { 2, 0, 2 } } },
+            { "1_0", new[] { new[] { 2, 0, 1 }, new[] { 2, 1, 2 }, new[] { 3, 2, 3 }, new[] { 2, 3, 1 } } },
+            { "1_1", new[] { new[] { 1, 0, 3 }, new[] { 1, 1, 1 }, new[] { 3, 2, 1 } } },
+            { "2_0", new[] { new[] { 0, 0, 1 }, new[] { 1, 1, 1 }, new[] { 3, 2, 1 }, new[] { 4, 3, 2 } } },
+            { "2_1", new[] { new[] { 4, 1, 1 }, new[] { 3, 2, 2 }, new[] { 1, 2, 1 } } }
+        };
+
+        /// <summary>
+        /// Turns the pieces that join the level's path, then lets the water settle.
+        /// </summary>
+        public void Solve(string level)
+        {
+            foreach (int[] turn in solutions[level])
+                for (int i = 0; i < turn[2]; i++)
+                    Do("cell " + turn[0] + " " + turn[1], "wait 0.35");
+            Do("wait 8");
+        }
+
+        /// <summary>
+        /// From the menu: taps the level's button and waits until its run has started.
+        /// </summary>
+        public void Play(string levelButton)
+        {
+            Do("tap " + levelButton, "wait 4");
         }
 
         public bool Printed(string text)
