@@ -126,7 +126,7 @@ namespace Host
                 for (int x = -1; x <= board.columns; x++)
                 {
                     int index = CellIndex(board, x, z);
-                    row += (index < 0 ? "?" : CellToken(board.boardCellList[index])).PadLeft(7);
+                    row += " " + (index < 0 ? "?" : CellToken(board.boardCellList[index])).PadLeft(6);
                 }
                 Output(row);
             }
