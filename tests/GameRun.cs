@@ -93,6 +93,15 @@ namespace Tests
             Do("tap " + levelButton, "wait 4");
         }
 
+        /// <summary>
+        /// The board's token for the cell at column x, row z.
+        /// </summary>
+        public string Cell(int x, int z)
+        {
+            string row = Shows("board").First(r => r.StartsWith("z=" + z.ToString().PadLeft(2) + " |"));
+            return row.Substring(row.IndexOf('|') + 1).Split(' ', StringSplitOptions.RemoveEmptyEntries)[x + 1];
+        }
+
         public bool Printed(string text)
         {
             return Lines.Any(l => l.Contains(text));

@@ -1,0 +1,141 @@
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// Turning pieces, the water, the game modes, the end of a run and the restart.
+    /// </summary>
+    public class WaterTests
+    {
+        [Fact]
+        public void PiecesTurnAQuarterOnlyWhileTheRunGoesAndFixedOnesNever()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Do("wait 0.5", "cell 3 0");
+                Assert.Equal("S180", run.Cell(3, 0));
+                run.Do("wait 3", "cell 2 0", "wait 0.5");
+                Assert.Equal("s90", run.Cell(2, 0));
+                run.Do("cell 3 0", "wait 0.5");
+                Assert.StartsWith("S270~", run.Cell(3, 0));
+                Assert.True(run.Printed("particles: Dust"));
+            }
+        }
+
+        [Fact]
+        public void WaterFlowsThroughJoinedPiecesPoursAtOpenEndsAndDrainsWhatATurnCutsOff()
+        {
+            using (GameRun run = new GameRun("demoscene", "Level_0_1"))
+            {
+                run.Do("wait 2");
+                Assert.Equal("IN~v", run.Cell(0, -1));
+                Assert.Equal("C0", run.Cell(0, 0));
+
+                run.Do("cell 0 0", "wait 2");
+                Assert.Equal("IN~", run.Cell(0, -1));
+                Assert.Equal("C90~v", run.Cell(0, 0));
+                Assert.Equal("S180", run.Cell(1, 0));
+
+                run.Do("cell 1 0", "wait 3");
+                Assert.Equal("S270~", run.Cell(1, 0));
+                Assert.Equal("C270~v", run.Cell(2, 0));
+
+                run.Do("cell 1 0", "wait 1.5");
+                Assert.Equal("S0", run.Cell(1, 0));
+                Assert.Equal("C270", run.Cell(2, 0));
+                Assert.Equal("C90~v", run.Cell(0, 0));
+                Assert.Equal(0, ConnectionManager.Instance.waterAnimsCounter);
+            }
+        }
+
+        [Fact]
+        public void ATurnThatRejoinsADrainingPieceRefillsItFromEmpty()
+        {
+            using (GameRun run = new GameRun("demoscene", "Level_2_0"))
+            {
+                run.Do("wait 1.5", "cell 0 0", "wait 4");
+                Assert.Equal("T180~vv", run.Cell(1, 1));
+                run.Do("cell 1 1", "wait 0.4");
+                Assert.Equal("S90", run.Cell(2, 1));
+                run.Do("wait 1");
+                Assert.Equal("S90~", run.Cell(2, 1));
+            }
+        }
+
+        [Fact]
+        public void FinalModuleIsFoundByJoinedPiecesBeforeTheWaterGetsThere()
+        {
+            using (GameRun run = new GameRun("demoscene", "Level_0_1"))
+            {
+                run.Do("wait 0.1");
+                Assert.False(ConnectionManager.Instance.FindFinalModule());
+                Assert.Equal(-1, ConnectionManager.Instance.GetYAtSameConnector(BoardManager.Instance.boardCellList[6].GetComponentInChildren<ModuleConnector>()));
+                run.Do("cell 0 0", "cell 1 0", "cell 2 1", "cell 3 2", "wait 0.35", "cell 3 2", "wait 0.35");
+                Assert.True(ConnectionManager.Instance.FindFinalModule());
+                Assert.True(ConnectionManager.Instance.IsFinalModuleBeforeLoseFound);
+                Assert.Equal("OUT", run.Cell(3, 3));
+            }
+        }
+
+        [Fact]
+        public void LimitedStepsWinsAtTheExitLosesWhenStepsRunOutAndRestartsEitherWay()
+        {
+            using (GameRun run = GameRun.AtMenu())
+            {
+                run.Play("Level 1-1");
+                run.Solve("0_0");
+                run.Do("tap Continue", "wait 5");
+                run.Play("Level 1-2");
+                Assert.Contains("StepsSign(Clone)/Counter: 8 (x 0.0)", run.Shows("texts"));
+                for (int i = 0; i < 8; i++)
+                    run.Do("cell 0 2", "wait 0.35");
+                run.Do("wait 3");
+                var lost = run.Shows("texts");
+                Assert.Contains("GameOverDialog/Title: Try again", lost);
+                Assert.Contains("StepsSign(Clone)/Counter: 0 (x 0.0)", lost);
+                run.Do("cell 0 0", "wait 0.5");
+                Assert.Equal("C0", run.Cell(0, 0));
+
+                run.Do("tap Restart", "wait 5");
+                Assert.Equal("T0", run.Cell(0, 2));
+                Assert.Contains("StepsSign(Clone)/Counter: 8 (x 0.0)", run.Shows("texts"));
+                run.Solve("0_1");
+                var won = run.Shows("texts");
+                Assert.Contains("StepsSign(Clone)/Counter: 3 (x 0.0)", won);
+                Assert.Contains("Star 2: shown", won);
+                Assert.DoesNotContain("Star 3: shown", won);
+
+                run.Do("tap Restart", "wait 5");
+                Assert.Equal("IN~v", run.Cell(0, -1));
+                Assert.Equal("C0", run.Cell(0, 0));
+                run.Solve("0_1");
+                Assert.Equal(2, run.Lines.Count(l => l.StartsWith("analytics: Level_complete")) - 1);
+            }
+        }
+
+        [Fact]
+        public void LimitedWaterSpendsWhileWaterfallsPourLosesWhenItRunsOutAndWinsOnceSettled()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Do("wait 10");
+                Assert.Contains("WaterSign(Clone)/Counter: 13 (x 0.0)", run.Shows("texts"));
+                run.Do("wait 10");
+                var lost = run.Shows("texts");
+                Assert.Contains("GameOverDialog/Title: Try again", lost);
+                Assert.Equal("IN", run.Cell(4, 0));
+
+                run.Do("tap Restart", "wait 5");
+                Assert.Contains("WaterSign(Clone)/Counter: 28 (x 0.0)", run.Shows("texts"));
+                run.Do("cell 3 0", "wait 1");
+                Assert.DoesNotContain(run.Lines, l => l.StartsWith("analytics: Level_complete"));
+                run.Do("wait 6");
+                var won = run.Shows("texts");
+                Assert.Contains("WaterSign(Clone)/Counter: 27 (x 0.0)", won);
+                Assert.Contains("Star 3: shown", won);
+                Assert.Equal("OUT~", run.Cell(-1, 0));
+            }
+        }
+    }
+}
