@@ -78,7 +78,7 @@ namespace Host
         /// </summary>
         public static GameObject Find(string nameOrPath)
         {
-            return SceneObjects().FirstOrDefault(go => go.name == nameOrPath || PathOf(go.transform).EndsWith("/" + nameOrPath));
+            return SceneObjects().FirstOrDefault(go => ("/" + PathOf(go.transform)).EndsWith("/" + nameOrPath));
         }
 
         private static int CellIndex(BoardManager board, int x, int z)
