@@ -24,6 +24,7 @@ namespace Tests
             DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Engine.Output = Lines.Add;
             Commands.Output = Lines.Add;
+            Billing.BillingService.Reset();
             Start(firstScene, level);
         }
 

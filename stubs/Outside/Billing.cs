@@ -1,6 +1,7 @@
 // Stand-in for the platform's billing service (in-app purchases of the app stores), which is not
 // rebuilt here. It answers unpaid: the store lists no products, a purchase is declined and a
-// restore finds nothing. Only a test's own calls (Catalogue, TakePayments) change that.
+// restore finds nothing. Only a test's own calls (Catalogue, TakePayments) change that; what was
+// bought stays bought across new starts of the game, as with a real store.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -52,7 +53,8 @@ namespace Billing
             onRestored(new List<string>(owned).ToArray());
         }
 
-        internal static void Reset()
+        /// <summary>Tests only: a store that has sold nothing and takes no payments.</summary>
+        public static void Reset()
         {
             owned.Clear();
             Catalogue.Clear();

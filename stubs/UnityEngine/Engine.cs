@@ -245,7 +245,6 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
             SmartLocalization.LanguageManager.Reset();
-            Billing.BillingService.Reset();
         }
 
         /// <summary>host: one frame: Start, Update, coroutines and Invoke, animation, then Destroy.</summary>
