@@ -110,7 +110,7 @@ namespace Tests
 
         public void Dispose()
         {
-            Assert.Equal(0, Engine.Errors);
+            Assert.True(Engine.Errors == 0, string.Join("\n", Lines.Where(l => l.StartsWith("error"))));
             if (Directory.Exists(DataPath))
                 Directory.Delete(DataPath, true);
         }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using Coomon;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -135,6 +138,53 @@ namespace Tests
                 Assert.Contains("WaterSign(Clone)/Counter: 27 (x 0.0)", won);
                 Assert.Contains("Star 3: shown", won);
                 Assert.Equal("OUT~", run.Cell(-1, 0));
+            }
+        }
+
+        // A 3x2 loop: the source feeds a tee whose two sides meet again in the top straight.
+        private static LevelScriptableObject Loop()
+        {
+            var pieces = new Dictionary<(int, int), (ShapeTypeEnum, float, LinkTypeEnum)>
+            {
+                { (1, -1), (ShapeTypeEnum.Straight, 0, LinkTypeEnum.In) },
+                { (1, 0), (ShapeTypeEnum.Tee, 90, LinkTypeEnum.Empty) },
+                { (0, 0), (ShapeTypeEnum.Corner, 0, LinkTypeEnum.Empty) },
+                { (2, 0), (ShapeTypeEnum.Corner, 270, LinkTypeEnum.Empty) },
+                { (0, 1), (ShapeTypeEnum.Corner, 90, LinkTypeEnum.Empty) },
+                { (2, 1), (ShapeTypeEnum.Corner, 180, LinkTypeEnum.Empty) },
+                { (1, 1), (ShapeTypeEnum.Straight, 90, LinkTypeEnum.Empty) }
+            };
+            LevelScriptableObject level = ScriptableObject.CreateInstance<LevelScriptableObject>();
+            level.Cols = 3;
+            level.Rows = 2;
+            level.LevelGrid = new List<ScriptableObjStruct>();
+            for (int x = -1; x <= 3; x++)
+                for (int z = -1; z <= 2; z++)
+                {
+                    pieces.TryGetValue((x, z), out var piece);
+                    level.LevelGrid.Add(new ScriptableObjStruct { Position = new Vector3(x, 0, z), Rotation = new Vector3(0, piece.Item2, 0), ShapeType = piece.Item1, LinkType = piece.Item3 });
+                }
+            return level;
+        }
+
+        [Fact]
+        public void AModuleFedFromTwoSidesKeepsItsWaterWhenOneIsTurnedAway()
+        {
+            using (GameRun run = new GameRun("demoscene", "Level_0_1"))
+            {
+                PlayerPrefs.SetInt(Tags.TUTORIAL, 0);
+                BoardManager.Instance.LoadFromScriptableObj(Loop());
+                run.Do("wait 8");
+                ModuleConnector[] top = BoardManager.Instance.boardCellList[10].GetComponentInChildren<Shape>().GetExits();
+                Assert.All(top, c => Assert.Equal(WaterStateEnum.WaterTurnOn, c.WaterState));
+
+                run.Do("cell 0 0", "wait 0.1");
+                Assert.Single(top, c => c.WaterState == WaterStateEnum.WaterTurnOn);
+                Assert.All(BoardManager.Instance.boardCellList[6].GetComponentInChildren<Shape>().GetExits(), c => Assert.Equal(WaterStateEnum.WaterTurnOff, c.WaterState));
+                run.Do("wait 4");
+                Assert.Equal("C90~v", run.Cell(0, 1));
+                Assert.Equal("C90~v", run.Cell(0, 0));
+                Assert.Equal("S90~", run.Cell(1, 1));
             }
         }
     }
