@@ -247,7 +247,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length;
     }
 
     public class AudioSource : Behaviour
@@ -288,11 +287,6 @@ namespace UnityEngine
         public void SetAlpha(float value)
         {
             alpha = value;
-        }
-
-        public float GetAlpha()
-        {
-            return alpha;
         }
     }
 
@@ -371,7 +365,6 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        private readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         [NonSerialized] private ClipState state;
 
         private ClipState State
@@ -384,24 +377,11 @@ namespace UnityEngine
             get { return state != null && state.playing; }
         }
 
-        public void AddClip(AnimationClip newClip, string newName)
-        {
-            clips[newName] = newClip;
-        }
-
         public bool Play()
         {
             if (clip == null)
                 return false;
             State.Play(clip);
-            return true;
-        }
-
-        public bool Play(string animation)
-        {
-            if (!clips.TryGetValue(animation, out AnimationClip named))
-                return false;
-            State.Play(named);
             return true;
         }
 
@@ -448,38 +428,19 @@ namespace UnityEngine
             }
         }
 
-        public void SetTrigger(string name)
-        {
-            SetTrigger(StringToHash(name));
-        }
-
         public void SetTrigger(int id)
         {
             if (enabled && triggerClips.TryGetValue(id, out AnimationClip clip))
                 (state ?? (state = new ClipState { owner = this })).Play(clip);
         }
 
-        public void ResetTrigger(string name)
-        {
-        }
-
         public void ResetTrigger(int id)
         {
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
         }
 
         public void SetFloat(int id, float value)
         {
             floats[id] = value;
-        }
-
-        public float GetFloat(int id)
-        {
-            return floats.TryGetValue(id, out float f) ? f : 0;
         }
     }
 

@@ -232,7 +232,6 @@ namespace UnityEngine
             sceneBuilders.Clear();
             keysPressed.Clear();
             keysReleased.Clear();
-            Input.down.Clear();
             Input.up.Clear();
             Resources.assets.Clear();
             Serialization.ClearPlaceholders();
@@ -255,8 +254,6 @@ namespace UnityEngine
                 scheduler.Pump();
                 Time.frameCount++;
                 Time.time += FrameTime;
-                Input.down.Clear();
-                Input.down.UnionWith(keysPressed);
                 Input.up.Clear();
                 Input.up.UnionWith(keysReleased);
                 keysReleased = keysPressed;

@@ -6,18 +6,6 @@ using System;
 namespace UnityEngine
 {
     [Serializable]
-    public struct Vector2
-    {
-        public float x, y;
-
-        public Vector2(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-        }
-    }
-
-    [Serializable]
     public struct Vector3
     {
         public float x, y, z;
@@ -27,10 +15,6 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
         }
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
@@ -49,7 +33,6 @@ namespace UnityEngine
 
         public static float Magnitude(Vector3 v) { return v.magnitude; }
         public static float SqrMagnitude(Vector3 v) { return v.sqrMagnitude; }
-        public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 
@@ -207,7 +190,6 @@ namespace UnityEngine
         public static Color green { get { return new Color(0, 1, 0, 1); } }
         public static Color blue { get { return new Color(0, 0, 1, 1); } }
         public static Color yellow { get { return new Color(1, 0.92156863f, 0.015686275f, 1); } }
-        public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -228,11 +210,6 @@ namespace UnityEngine
         private Matrix4x4(float[] values)
         {
             m = values;
-        }
-
-        public static Matrix4x4 identity
-        {
-            get { return new Matrix4x4(new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 }); }
         }
 
         public float this[int row, int column]
@@ -267,8 +244,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
@@ -283,7 +258,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Round(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Repeat(float t, float length) { return Clamp(t - (float)Math.Floor(t / length) * length, 0, length); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
 
         public static bool Approximately(float a, float b)
         {
@@ -300,12 +274,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            generator = new System.Random(seed);
-        }
+        private static readonly System.Random generator = new System.Random();
 
         public static int Range(int minInclusive, int maxExclusive)
         {
@@ -315,11 +284,6 @@ namespace UnityEngine
         public static float Range(float minInclusive, float maxInclusive)
         {
             return minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
-        }
-
-        public static float value
-        {
-            get { return (float)generator.NextDouble(); }
         }
     }
 
@@ -333,14 +297,6 @@ namespace UnityEngine
             this.time = time;
             this.value = value;
             inTangent = outTangent = 0;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time;
-            this.value = value;
-            this.inTangent = inTangent;
-            this.outTangent = outTangent;
         }
     }
 
@@ -356,12 +312,6 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys)
         {
             this.keys = keys;
-        }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0));
         }
 
         // Cubic Hermite between keys, clamped to the first and last key outside them.

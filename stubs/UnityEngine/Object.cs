@@ -222,14 +222,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.destroyed)
-                    return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> found = new List<T>();
@@ -321,11 +313,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
         public T[] GetComponents<T>()
         {
             return owner.GetComponents<T>();
@@ -411,11 +398,6 @@ namespace UnityEngine
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, time = Time.time + time });
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

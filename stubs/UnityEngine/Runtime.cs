@@ -77,11 +77,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1 : 0; }
-        }
     }
 
     public class ResourceRequest : AsyncOperation
@@ -105,12 +100,7 @@ namespace UnityEngine
 
     public static class Input
     {
-        internal static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return down.Contains(key);
-        }
+        internal static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
 
         public static bool GetKeyUp(KeyCode key)
         {
@@ -181,11 +171,6 @@ namespace UnityEngine
             Engine.Print("log: " + message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Engine.Print("warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Engine.Errors++;
@@ -218,12 +203,6 @@ namespace UnityEngine
             }
         }
 
-        private static void Set(string key, object value)
-        {
-            Values[key] = JsonSerializer.SerializeToElement(value);
-            Save();
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
@@ -234,24 +213,9 @@ namespace UnityEngine
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;
         }
 
-        public static float GetFloat(string key, float defaultValue = 0)
+        public static void SetInt(string key, int value)
         {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-        }
-
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
-        }
-
-        public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-        public static void SetString(string key, string value) { Set(key, value); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
+            Values[key] = JsonSerializer.SerializeToElement(value);
             Save();
         }
 
@@ -298,11 +262,6 @@ namespace UnityEngine
             return Load(path, typeof(T)) as T;
         }
 
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         // Loaded once and kept, so every load of a path gives the same asset, as in Unity.
         public static Object Load(string path, Type systemTypeInstance)
         {
@@ -329,12 +288,7 @@ namespace UnityEngine
     {
         public static string ToJson(object obj)
         {
-            return ToJson(obj, false);
-        }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            return JsonSerializer.Serialize(Serialization.ToPlain(obj, obj.GetType()), new JsonSerializerOptions { WriteIndented = prettyPrint });
+            return JsonSerializer.Serialize(Serialization.ToPlain(obj, obj.GetType()));
         }
 
         public static T FromJson<T>(string json)

@@ -78,16 +78,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(Engine.loadedScenes[index]);
         }
 
-        public static void LoadScene(string sceneName)
-        {
-            Engine.LoadScene(sceneName, LoadSceneMode.Single);
-        }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            Engine.LoadScene(sceneName, mode);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             Engine.LoadScene(sceneName, mode);
@@ -98,14 +88,6 @@ namespace UnityEngine.SceneManagement
         {
             foreach (SceneData scene in Engine.loadedScenes.ToArray())
                 if (scene.buildIndex == sceneBuildIndex)
-                    Engine.UnloadScene(scene);
-            return new AsyncOperation { isDone = true };
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            foreach (SceneData scene in Engine.loadedScenes.ToArray())
-                if (scene.name == sceneName)
                     Engine.UnloadScene(scene);
             return new AsyncOperation { isDone = true };
         }

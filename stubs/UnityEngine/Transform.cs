@@ -1,17 +1,10 @@
 // Stand-in for the Unity engine's Transform and RectTransform: a hierarchy with local and world
 // position, rotation and scale. Unity is not on this machine.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 localPositionValue;
         internal Quaternion localRotationValue = Quaternion.identity;
@@ -113,11 +106,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
-        }
-
         public Vector3 TransformPoint(Vector3 point)
         {
             Vector3 local = localPositionValue + localRotationValue * Vector3.Scale(localScaleValue, point);
@@ -179,11 +167,6 @@ namespace UnityEngine
             localRotation = localRotationValue * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
 
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers.x, eulers.y, eulers.z);
-        }
-
         public void Translate(float x, float y, float z)
         {
             Translate(new Vector3(x, y, z));
@@ -192,11 +175,6 @@ namespace UnityEngine
         public void Translate(Vector3 translation)
         {
             position = position + TransformDirection(translation);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position = position + (relativeTo == Space.World ? translation : TransformDirection(translation));
         }
     }
 
