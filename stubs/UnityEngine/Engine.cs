@@ -241,7 +241,7 @@ namespace UnityEngine
             Errors = 0;
             QuitRequested = false;
             DataPath = dataPath;
-            Application.targetFrameRate = -1;
+            Application.frameRate = -1;
             Firebase.RemoteConfig.FirebaseRemoteConfig.Reset();
             SmartLocalization.LanguageManager.Reset();
         }

@@ -128,7 +128,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        private static int frameRate = -1;
+        internal static int frameRate = -1;
 
         public static bool isPlaying { get { return true; } }
         public static bool isEditor { get { return false; } }
