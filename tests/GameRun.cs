@@ -29,11 +29,17 @@ namespace Tests
         }
 
         /// <summary>
-        /// A later start, on a data folder that has had its first start: the menu opens.
+        /// A later start, on a data folder that has had its first start: the menu opens; the remote
+        /// config fetch finds the values given, if any.
         /// </summary>
-        public static GameRun AtMenu()
+        public static GameRun AtMenu(string remoteConfig = null)
         {
             GameRun run = new GameRun();
+            if (remoteConfig != null)
+            {
+                Firebase.RemoteConfig.FirebaseRemoteConfig.LocalFile = Path.Combine(Application.persistentDataPath, "remote-config.json");
+                File.WriteAllText(Firebase.RemoteConfig.FirebaseRemoteConfig.LocalFile, remoteConfig);
+            }
             PlayerPrefs.SetInt(Tags.FIRST_START, 0);
             run.Do("wait 2");
             return run;

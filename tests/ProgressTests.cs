@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -85,13 +84,8 @@ namespace Tests
         [Fact]
         public void BannerComesWithEachLevelAndAnInterstitialWithEverySecondEnd()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, "{\"ad_frequency\": 100}");
-            using (GameRun run = GameRun.AtMenu())
+            using (GameRun run = GameRun.AtMenu("{\"ad_frequency\": 100}"))
             {
-                run.Start();
-                Firebase.RemoteConfig.FirebaseRemoteConfig.LocalFile = config;
-                run.Do("wait 2");
                 run.Play("Level 1-1");
                 Assert.Equal(1, run.Lines.Count(l => l == "ad: banner YOUR_BANNER_AD_UNIT_ID shown at the bottom"));
                 run.Do("wait 25");
@@ -104,19 +98,13 @@ namespace Tests
                 run.Play("Level 1-2");
                 Assert.Equal(2, run.Lines.Count(l => l.StartsWith("ad: banner")));
             }
-            File.Delete(config);
         }
 
         [Fact]
         public void AlternateAdUnitsHaveNoBannerAndAPurchaseStopsInterstitials()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, "{\"ad_frequency\": 0}");
-            using (GameRun run = GameRun.AtMenu())
+            using (GameRun run = GameRun.AtMenu("{\"ad_frequency\": 0}"))
             {
-                run.Start();
-                Firebase.RemoteConfig.FirebaseRemoteConfig.LocalFile = config;
-                run.Do("wait 2");
                 run.Play("Level 1-1");
                 run.Do("wait 25", "tap Restart", "wait 5", "wait 25");
                 Assert.True(run.Printed("ad: interstitial YOUR_ALTERNATE_INTERSTITIAL_AD_UNIT_ID shown"));
@@ -126,7 +114,6 @@ namespace Tests
                 run.Do("tap Restart", "wait 5", "wait 25", "tap Restart", "wait 5", "wait 25");
                 Assert.Equal(1, run.Lines.Count(l => l.StartsWith("ad: interstitial")));
             }
-            File.Delete(config);
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Billing;
 using Stores;
@@ -56,13 +55,8 @@ namespace Tests
         [Fact]
         public void PaidPurchaseOpensEveryChapterForGoodRemovesTheBannerAndIsRestoredLater()
         {
-            string config = Path.GetTempFileName();
-            File.WriteAllText(config, "{\"ad_frequency\": 100}");
-            using (GameRun run = new GameRun())
+            using (GameRun run = GameRun.AtMenu("{\"ad_frequency\": 100}"))
             {
-                Firebase.RemoteConfig.FirebaseRemoteConfig.LocalFile = config;
-                PlayerPrefs.SetInt(Tags.FIRST_START, 0);
-                run.Do("wait 2");
                 run.Play("Level 1-1");
                 run.Do("tap Back", "wait 5");
                 BillingService.TakePayments();
@@ -85,7 +79,6 @@ namespace Tests
                 Assert.True(run.Printed("store: restored unlock_chapters_1"));
                 Assert.True(ChapterFourOpen(run));
             }
-            File.Delete(config);
         }
 
         [Fact]
