@@ -120,14 +120,15 @@ public class WaterFilling : MonoBehaviour
 	}
 
 	/// <summary>
-	/// If none is attached, a pooled instance is taken just to run its stop path, which returns it
-	/// to the pool.
+	/// If none is attached, a pooled instance is put on the connector just to run its stop path,
+	/// which returns it to the pool.
 	/// </summary>
 	public void StopWaterFall(ModuleConnector connector)
 	{
 		if (connector.waterfall == null)
 		{
 			connector.waterfall = waterfallPrefab.GetPooledInstance<Waterfall>();
+			connector.waterfall.transform.SetParent(connector.transform, false);
 		}
 		connector.waterfall.StopWaterfall();
 	}
@@ -137,6 +138,7 @@ public class WaterFilling : MonoBehaviour
 		if (connector.waterfall == null)
 		{
 			connector.waterfall = waterfallPrefab.GetPooledInstance<Waterfall>();
+			connector.waterfall.transform.SetParent(connector.transform, false);
 		}
 		connector.waterfall.StopWaterfallInstantly();
 	}

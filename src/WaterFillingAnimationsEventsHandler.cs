@@ -27,8 +27,10 @@ public class WaterFillingAnimationsEventsHandler : MonoBehaviour {
 		lastAnim = name;
 		if (outAnimations.Contains (name)) {
 		} else if (inAnimations.Contains (name)) {
+			// A fill that has already started is counted once.
+			if (!animating)
+				ConnectionManager.Instance.waterAnimsCounter++;
 			animating = true;
-			ConnectionManager.Instance.waterAnimsCounter++;
 			if (meshRenderer != null) {
 				meshRenderer.enabled = true;
 			}

@@ -49,6 +49,31 @@ namespace Tests
                 Assert.Equal("C270", run.Cell(2, 0));
                 Assert.Equal("C90~v", run.Cell(0, 0));
                 Assert.Equal(0, ConnectionManager.Instance.waterAnimsCounter);
+
+                // A fill started both by its animation's event and by code is counted once.
+                Shape dry = BoardManager.Instance.boardCellList.Select(c => c.GetComponentInChildren<Shape>()).First(s => s != null && s.GetExits().All(c => c.waterfall == null));
+                WaterFillingAnimationsEventsHandler events = dry.GetComponentInChildren<WaterFillingAnimationsEventsHandler>();
+                events.AnimStart("WaterIn");
+                events.AnimStart("WaterIn");
+                events.AnimEnd("WaterIn");
+                Assert.Equal(0, ConnectionManager.Instance.waterAnimsCounter);
+
+                // Stopping a waterfall that a connector does not have leaves the connector without one.
+                Shape wet = BoardManager.Instance.boardCellList.Select(c => c.GetComponentInChildren<Shape>()).First(s => s != null && s.GetExits().Any(c => c.waterfall != null));
+                ModuleConnector fed = wet.GetExits().First(c => c.waterfall == null), other = dry.GetExits()[0];
+                fed.waterFilling.StopWaterFall(fed);
+                other.waterFilling.StopWaterFallInstantly(other);
+                run.Do("wait 1");
+                Assert.Null(fed.waterfall);
+                Assert.Null(other.waterfall);
+
+                // A drain in several groups lowers them all.
+                Water.WaterMeshAnim water = wet.GetComponentInChildren<Water.WaterMeshAnim>();
+                int half = water.mesh.vertexCount / 2;
+                int[] second = Enumerable.Range(half, water.mesh.vertexCount - half).ToArray();
+                water.StopOldAndStartCoroutine(water.Drain(new[] { Enumerable.Range(0, half).ToArray(), second }, true));
+                run.Do("wait 0.2");
+                Assert.All(second, v => Assert.True(water.mesh.vertices[v].y < Style.Instance.style.yAtFullFilled));
             }
         }
 

@@ -135,7 +135,7 @@ namespace Water
 						break;
 					}
 				}
-				if (debug) Debug.Log("" + GetInstanceID() + ", connector = " + moduleConnectors[j].type + ", vertex = " + vertexGroups[0][k] + " yAtConWithSamePos = " + yLevel);
+				if (debug) Debug.Log("" + GetInstanceID() + ", connector = " + (j < moduleConnectors.Length ? moduleConnectors[j].type.ToString() : "none") + ", vertex = " + vertexGroups[0][k] + " yAtConWithSamePos = " + yLevel);
 				// Starts the vertex at the neighbour's water level, e.g. level 0.5 with
 				// yAtFullFilled 2 gives height 1.
 				vertices[vertexGroups[0][k]].y = yLevel * yAtFullFilled;
@@ -275,6 +275,9 @@ namespace Water
 						}
 					}
 				}
+
+				// Each pass one more group starts to drain, up to the number of groups.
+				if (groupsToIncrementCount < vertexGroups.Length) groupsToIncrementCount++;
 
 				for (int i2 = 0; i2 < vertexPerConnector.Length; i2++)
 				{
