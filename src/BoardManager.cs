@@ -232,8 +232,9 @@ public class BoardManager : MonoBehaviour
     {
         for (int k = 0; k < boardCellList.Count; k++)
         {
-            // Snaps y rotation down to a multiple of 90; 100 becomes 90.
+            // Snaps y rotation to the nearest multiple of 90; 100 becomes 90, 89.9 becomes 90.
             var yRotation = boardCellList[k].transform.localEulerAngles.y % 90;
+            if (yRotation > 45) yRotation -= 90;
             if (yRotation != 0)
             {
                 var normalized = new Vector3(boardCellList[k].transform.localEulerAngles.x,

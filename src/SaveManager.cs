@@ -159,10 +159,10 @@ public class SaveManager : MonoBehaviour
             chaptersData[CurrentChapterNum + 1].LevelsState.Add(LevelStateEnum.Open);
         }
         //если список уровней отличается на единицу, добавляем уровень с состоянием Open
-        else if (LevelLoader.Instance.LevelNumber == chaptersData[CurrentChapterNum].LevelsState.Count - 1)
+        else if (!levelLoader.IsLastLevelAtChapter && LevelLoader.Instance.LevelNumber == chaptersData[CurrentChapterNum].LevelsState.Count - 1)
         {
-            // Saving the newest level opens the next one. For example, with 3 states and
-            // LevelNumber 2, a fourth state is added as Open.
+            // Saving the newest level opens the next one in its chapter. For example, with 3 states
+            // and LevelNumber 2 of more levels, a fourth state is added as Open.
             chaptersData[CurrentChapterNum].LevelsState.Add(LevelStateEnum.Open);
         }
 
@@ -192,9 +192,10 @@ public class SaveManager : MonoBehaviour
     public bool DeleteAllSaves()
     {
         bool result = SaveGameSystem.DeleteSaveGame(Tags.SAVE_NAME);
-        // Also clears PlayerPrefs, resetting first start, chapter, unlock type and sound. Only the
-        // file deletion result is returned.
+        // Also clears PlayerPrefs, resetting first start, chapter, unlock type and sound, and the
+        // progress held in memory. Only the file deletion result is returned.
         PlayerPrefs.DeleteAll();
+        chaptersData = null;
         return result;
     }
     

@@ -41,6 +41,12 @@ namespace Tests
                 run.Play("Level 1-3");
                 run.Solve("0_2");
                 run.Do("tap Continue", "wait 5");
+                // Replaying a chapter's last level once the next chapter is open adds no level.
+                run.Do("tap Prev", "wait 2");
+                run.Play("Level 1-3");
+                run.Solve("0_2");
+                run.Do("tap Continue", "wait 5");
+                Assert.Equal(3, SaveManager.Instance.GetLevelDataByChapter(0).LevelsState.Count);
 
                 run.Start();
                 run.Do("wait 2");
