@@ -18,8 +18,8 @@ public class AqueductEnvironment : MonoBehaviour
             shape.RefWaterAnim.startFilled = isIn;
     }
 
-    // Use this for initialization
-    void Start()
+    // Subscribes again each time the piece is enabled.
+    void OnEnable()
     {
         GameManager.Instance.GameWinEvent += OnLevelPassed;
         GameManager.Instance.RestartEvent += OnLevelRestart;
@@ -27,7 +27,7 @@ public class AqueductEnvironment : MonoBehaviour
     }
 
     /// <summary>
-    /// Unsubscribes on disable to match the Start subscriptions; GameManager.Instance must still
+    /// Unsubscribes on disable to match the OnEnable subscriptions; GameManager.Instance must still
     /// exist here.
     /// </summary>
     private void OnDisable()

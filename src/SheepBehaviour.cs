@@ -58,13 +58,17 @@ public class SheepBehaviour : MonoBehaviour {
         {
             // When canWalk is false letsWalk is always false; otherwise walking and standing
             // alternate.
+            var wasWalking = letsWalk;
             letsWalk = (canWalk ? !letsWalk : canWalk);
             // Walks last 4 to 7 seconds and rests 12 to 23, since the int Range excludes its upper
             // bound.
             var rand = Random.Range(letsWalk ? 4:12, letsWalk ? 8:24);
             animator.ResetTrigger(letsWalk ? stopHash :canWalkHash);
             animator.SetTrigger(letsWalk ? canWalkHash:stopHash);
-            StartCoroutine(Turn(0, false));
+            // A turn starts a walk, or a rest, whose turns then go on by themselves; a rest that
+            // follows a rest keeps the turns it has.
+            if (letsWalk || wasWalking)
+                StartCoroutine(Turn(0, false));
             yield return new WaitForSeconds(rand);
         }
     }
@@ -89,7 +93,7 @@ public class SheepBehaviour : MonoBehaviour {
             transform.localEulerAngles = newRot;
             yield return null;
         }
-        // An idle sheep keeps turning every 1 to 3 seconds, which chains new coroutines until it
+        // An idle sheep keeps turning every 1 to 3 seconds, one turn after another, until it
         // walks.
         if (!letsWalk && !leavingPasture)
         {

@@ -48,6 +48,10 @@ namespace Tests
                 Vector4 wave = river.GetVector("_WaveOffset");
                 Quaternion mill = Host.Commands.Find("level_0_0(Clone)/Watermill").transform.rotation;
 
+                // A piece switched off and on again still takes part in the win.
+                GameObject aqueduct = Host.Commands.Find("level_0_0(Clone)/Aqueduct");
+                aqueduct.SetActive(false);
+                aqueduct.SetActive(true);
                 run.Solve("0_0");
                 Assert.True(run.Printed("animation: wave on Flag"));
                 Assert.True(aqueductWater.vertices.All(v => v.y > 0.04f));
@@ -61,6 +65,20 @@ namespace Tests
                 run.Do("wait 20");
                 Assert.True(run.Printed("Level_lose"));
                 Assert.True(fullWater.vertices.All(v => v.y == 0));
+            }
+        }
+
+        [Fact]
+        public void ASheepThatMayNotWalkKeepsToOneTurnAtATime()
+        {
+            using (GameRun run = new GameRun())
+            {
+                run.Do("wait 3");
+                SheepBehaviour sheep = Host.Commands.Find("level_0_0(Clone)/Sheep").GetComponent<SheepBehaviour>();
+                sheep.canWalk = false;
+                run.Do("wait 100");
+                // The walk-or-rest loop and one turn.
+                Assert.True(Engine.CoroutinesOf(sheep) <= 2);
             }
         }
 
@@ -111,8 +129,10 @@ namespace Tests
                 run.Do("wait 0.1");
                 board.boardCellList[9].transform.localEulerAngles = new Vector3(0, 100, 0);
                 board.RandomizeCells();
+                board.boardCellList[10].transform.localEulerAngles = new Vector3(0, 269.9f, 0);
                 board.NormalizeCellsRotation();
                 Assert.All(board.boardCellList, c => Assert.Equal(0, c.transform.localEulerAngles.y % 90));
+                Assert.Equal(270, board.boardCellList[10].transform.localEulerAngles.y);
                 board.ClearAllCells();
                 Assert.Empty(board.boardHolder.GetComponentsInChildren<AbstractShape>());
                 Assert.Equal(saved.LevelGrid.Select(c => c.LinkType), board.boardCellList.Select(c => c.GetComponent<AbstractCell>().LinkType));

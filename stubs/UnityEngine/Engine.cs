@@ -61,6 +61,7 @@ namespace UnityEngine
         }
 
         private static readonly MainThreadScheduler scheduler = new MainThreadScheduler();
+        internal static TaskScheduler MainThread { get { return scheduler; } }
         private static readonly List<KeyValuePair<string, Action>> sceneBuilders = new List<KeyValuePair<string, Action>>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static readonly List<GameObject> allObjects = new List<GameObject>();
@@ -142,6 +143,12 @@ namespace UnityEngine
             int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !QuitRequested; i++)
                 Frame();
+        }
+
+        /// <summary>host: how many coroutines a script has running.</summary>
+        public static int CoroutinesOf(MonoBehaviour owner)
+        {
+            return coroutines.FindAll(c => c.owner == owner).Count;
         }
 
         /// <summary>host: presses a key in one frame and releases it in the next.</summary>
