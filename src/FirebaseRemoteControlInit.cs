@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Firebase;
+using Firebase.Extensions;
 using Firebase.RemoteConfig;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ public class FirebaseRemoteControlInit : MonoBehaviour
                 if (dependencyStatus == DependencyStatus.Available)
                 {
                     InitializeFirebase();
+                    FetchData();
                 }
                 else if (debug)
                     Debug.LogError(
@@ -33,18 +35,16 @@ public class FirebaseRemoteControlInit : MonoBehaviour
         else
         {
             InitializeFirebase();
+            FetchData();
         }
-
-        // The fetch starts right away, even while the dependency fix may still be running.
-        FetchData();
     }
 
     void FetchData()
     {
         // Values fetched here are not used until ActivateFetched is called after a successful
-        // fetch.
+        // fetch; the result is handled on the main thread.
         Task fetchTask = FirebaseRemoteConfig.FetchAsync();
-        fetchTask.ContinueWith(FetchComplete);
+        fetchTask.ContinueWithOnMainThread(FetchComplete);
     }
 
     void FetchComplete(Task fetchTask)
@@ -63,10 +63,6 @@ public class FirebaseRemoteControlInit : MonoBehaviour
         {
             if (debug)
                 Debug.Log("Fetch completed successfully!");
-
-            // Subscribers are notified before ActivateFetched, so fetched values may not be live
-            // yet, and this runs off the main thread.
-            if (FetchCompleteSuccess != null) FetchCompleteSuccess();
         }
 
         var info = FirebaseRemoteConfig.Info;
@@ -77,6 +73,8 @@ public class FirebaseRemoteControlInit : MonoBehaviour
                 if (debug)
                     Debug.Log(String.Format("Remote data loaded and ready (last fetch time {0}).",
                                             info.FetchTime));
+                // Subscribers are notified once the fetched values are live.
+                if (FetchCompleteSuccess != null) FetchCompleteSuccess();
                 break;
             case LastFetchStatus.Failure:
                 switch (info.LastFetchFailureReason)

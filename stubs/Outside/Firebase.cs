@@ -2,7 +2,7 @@
 // serves here and which needs Google's servers. Analytics events are printed, one line each. A
 // remote config fetch succeeds with the values of the local JSON file that the setting
 // FIREBASE_REMOTE_CONFIG names (none when unset); GetValue gives the activated value, else the
-// default.
+// default. ContinueWithOnMainThread runs its continuation in the engine stand-in's frames.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +34,17 @@ namespace Firebase
         public static Task<DependencyStatus> FixDependenciesAsync()
         {
             return Task.FromResult(DependencyStatus.Available);
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
+        {
+            return task.ContinueWith(continuation, Engine.MainThread);
         }
     }
 }
