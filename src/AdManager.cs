@@ -145,7 +145,9 @@ public class AdManager : MonoBehaviour
 
     private void RequestInterstitial()
     {
-        // Each call replaces the previous interstitial object with a fresh load.
+        // Each call destroys the previous interstitial object and replaces it with a fresh load.
+        if (interstitial != null)
+            interstitial.Destroy();
         interstitial = new InterstitialAd(adUnitIdInterstitial);
         AdRequest request = new AdRequest.Builder()
             .AddKeyword("game")
@@ -185,13 +187,17 @@ public class AdManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Native banner is released with this object.
+    /// Native banner and interstitial are released with this object.
     /// </summary>
     private void OnDestroy()
     {
         if (bannerView != null)
         {
             bannerView.Destroy();
+        }
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
         }
     }
 

@@ -26,7 +26,7 @@ public class ChapterSelector : MonoBehaviour
     ChapterButton prevButton;
     ChapterButton nextButton;
     
-    int prevSelectedChapter;
+    int prevSelectedChapter = -1;
 
     float cameraRate;
 

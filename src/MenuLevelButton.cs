@@ -225,6 +225,7 @@ public class MenuLevelButton : UI.Button3D
         if(animation != null)
         {
             StopCoroutine(animation);
+            transform.localScale = originalScale;
         }
     }
     protected void StopOldAndStartNew()

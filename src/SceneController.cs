@@ -83,6 +83,8 @@ public class SceneController : MonoBehaviour
     IEnumerator FadeAndSwitchScenes(string sceneName)
     {
         yield return StartCoroutine(Fade(1f));
+        // The switch counts as fading until the new scene has faded in.
+        isFading = true;
 
         var currentScene = SceneManager.GetActiveScene();
 

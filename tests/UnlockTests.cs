@@ -35,6 +35,14 @@ namespace Tests
                 run.Do("tap NoAds", "wait 2");
                 Assert.DoesNotContain(run.Shows("texts"), l => l.StartsWith("Unlock(Clone)"));
                 Assert.Equal(2, run.Lines.Count(l => l == "analytics: Buttons No_ads_click=-"));
+
+                // A button hidden and then shown again comes back in full.
+                Buttons.NoAdsButton noAds = Host.Commands.Find("NoAds").GetComponent<Buttons.NoAdsButton>();
+                noAds.OnGameStart();
+                run.Do("wait 3");
+                noAds.OnGameOver();
+                run.Do("wait 3");
+                Assert.Equal(1, noAds.normalRenderer.color.a);
             }
         }
 

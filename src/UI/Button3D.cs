@@ -90,7 +90,7 @@ namespace UI
             yield return new WaitForSeconds(delayVisibilityChange);
             float time = 0;
             float duration = 2;
-            float newAlpha = visible ? normalRenderer.color.a : 0;
+            float newAlpha = visible ? Style.Instance.style.button3DNormal.a : 0;
             Color transparent = new Color(0, 0, 0, 0);
 
             Color colornOld = normalRenderer.color;
