@@ -170,17 +170,17 @@ public class AdManager : MonoBehaviour
     {
         adWidth = (int)(Screen.width / (Screen.dpi / 160f));
 
-        float heigth = Screen.height / (Screen.dpi / 160f);
+        float height = Screen.height / (Screen.dpi / 160f);
         // Heights up to 400 use 32, under 720 use 50, 720 and above use 90.
-        if (heigth <= 400f)         // 320x32 Banner 		
+        if (height <= 400f)         // 320x32 Banner 		
         {
             adHeight = 32;
         }
-        else if (heigth > 400f && heigth < 720f)
+        else if (height > 400f && height < 720f)
         {
             adHeight = 50;
         }
-        else if(heigth >= 720f)         // 728x90 IAB Leaderboard 		 
+        else if(height >= 720f)         // 728x90 IAB Leaderboard 		 
         {
             adHeight = 90;
         }

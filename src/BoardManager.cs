@@ -265,9 +265,9 @@ public class BoardManager : MonoBehaviour
         int objCount = Random.Range(min, max+1);
         for(int i = 0; i < objCount; i++)
         {
-            Vector3 randomPostition = RandomPosition();
+            Vector3 randomPosition = RandomPosition();
             GameObject tileChoice = array[Random.Range(0, array.Length)];
-            Instantiate(tileChoice, randomPostition, Quaternion.identity);
+            Instantiate(tileChoice, randomPosition, Quaternion.identity);
         }
     }
 

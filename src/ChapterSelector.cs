@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class ChapterSelector : MonoBehaviour
 {
-    public delegate void ChapterSelectDelegate(int chaperNumber);
+    public delegate void ChapterSelectDelegate(int chapterNumber);
     public event ChapterSelectDelegate ChapterSelectEvent;
 
     public AnimationCurve easeCurve;

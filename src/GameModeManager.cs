@@ -13,12 +13,12 @@ public class GameModeManager : MonoBehaviour
     public delegate void GameOverDelegate();
     public delegate void StepTickDelegate(int max, int count);
     public delegate void WaterTickDelegate(int max, int count);
-    public delegate void WinGameDeleagete(GameModesEnum gameMode);
+    public delegate void WinGameDelegate(GameModesEnum gameMode);
 
     public event GameOverDelegate GameOverEvent;
     public event StepTickDelegate StepTickEvent;
     public event WaterTickDelegate WaterTickEvent;
-    public event WinGameDeleagete WinGameEvent;
+    public event WinGameDelegate WinGameEvent;
 
     public GameModesEnum GameMode;
 

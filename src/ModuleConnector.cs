@@ -35,14 +35,14 @@ public class ModuleConnector : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-        float lenght = 0.5f;
+        float length = 0.5f;
         Gizmos.color = Color.blue;
-        Gizmos.DrawLine(transform.position, transform.position + transform.forward*lenght);
+        Gizmos.DrawLine(transform.position, transform.position + transform.forward*length);
         Gizmos.color = Color.red;
-        Gizmos.DrawLine(transform.position, transform.position - transform.right * lenght);
-        Gizmos.DrawLine(transform.position, transform.position + transform.right * lenght);
+        Gizmos.DrawLine(transform.position, transform.position - transform.right * length);
+        Gizmos.DrawLine(transform.position, transform.position + transform.right * length);
         Gizmos.color = Color.green;
-        Gizmos.DrawLine(transform.position, transform.position + Vector3.up * lenght);
+        Gizmos.DrawLine(transform.position, transform.position + Vector3.up * length);
 
         Gizmos.color = Color.yellow;
         Gizmos.DrawSphere(transform.position, 0.05f);

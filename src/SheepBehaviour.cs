@@ -41,7 +41,7 @@ public class SheepBehaviour : MonoBehaviour {
         StartCoroutine(toWalkOrNot);
     }
 
-    void OnTriggerEnted(Collider other)
+    void OnTriggerEnter(Collider other)
     {
         
     }

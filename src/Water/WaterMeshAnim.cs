@@ -23,7 +23,7 @@ namespace Water
 		public delegate void ConnectorFilledDelegate(ModuleConnector connector, float waterLevelOnConnector);
 		public event ConnectorFilledDelegate ConnectorFilledEvent;
 		public delegate void ConnectorDrainedDelegate(ModuleConnector connector, float waterLevelOnConnector);
-		public event ConnectorFilledDelegate ConnectorDrainedEvent;
+		public event ConnectorDrainedDelegate ConnectorDrainedEvent;
 
 		public System.Collections.IEnumerator coroutine;
 
@@ -411,7 +411,7 @@ namespace Water
 				// Get an array of all vertex positions in the world:
 				vertices = GetComponent<MeshFilter>().sharedMesh.vertices;
 
-				Vector3[] vWolrdPositions = new Vector3[vertices.Length];
+				Vector3[] vWorldPositions = new Vector3[vertices.Length];
 				string[] vIndices = new string[vertices.Length];
 
 				for (int i = 0; i < vertices.Length; i++)
@@ -423,20 +423,20 @@ namespace Water
 					// readable.
 					for (int j = 0; j < i; j++)
 					{
-						if (vWolrdPositions[j] == newPos)
+						if (vWorldPositions[j] == newPos)
 						{
 							vIndices[i] = vIndices[j] + " v " + i.ToString();
 							vIndices[j] = string.Empty;
 						}
 					}
 
-					vWolrdPositions[i] = newPos;
+					vWorldPositions[i] = newPos;
 				}
 
 				// Draw:
 				for (int i = 0; i < vertices.Length; i++)
 				{
-					TextGizmo.Draw(vWolrdPositions[i], vIndices[i]);
+					TextGizmo.Draw(vWorldPositions[i], vIndices[i]);
 				}
 			}
 		}
