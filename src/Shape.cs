@@ -95,8 +95,8 @@ public class Shape : AbstractShape
     public void OnMouseDown()
     {
         // Power action, if any, runs before the rotate attempt.
-        if (SingletonPattern<PowerManager>.Instance != null)
-            SingletonPattern<PowerManager>.Instance.Action();
+        if (PowerManager.Instance != null)
+            PowerManager.Instance.Action();
 
         StartRotating();
     }

@@ -104,7 +104,7 @@ public class UnlockButtons : MonoBehaviour
         var colliders = GetComponentsInChildren<Collider>();
         foreach (var collider in colliders)
             collider.enabled = false;
-        SingletonPattern<Utilits.AnimUtils>.Instance.StartHide(transform);
+        Utilits.AnimUtils.Instance.StartHide(transform);
     }
 
     public void ShowUnlockContainer()
@@ -117,6 +117,6 @@ public class UnlockButtons : MonoBehaviour
         var colliders = GetComponentsInChildren<Collider>();
         foreach (var collider in colliders)
             collider.enabled = true;
-        SingletonPattern<Utilits.AnimUtils>.Instance.StartShow(transform);
+        Utilits.AnimUtils.Instance.StartShow(transform);
     }
 }

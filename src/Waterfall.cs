@@ -141,10 +141,10 @@ public class Waterfall : MonoBehaviour
 		Vector3 posFrom = meshFilter.transform.localPosition;
 		// Start height follows the connector's water level, e.g. level 0.5 with yAtFullFilled 2
 		// and yBecomeVisible 0.2 gives 0.8.
-		posFrom.y = waterLevel * SingletonPattern<Style>.Instance.style.yAtFullFilled - SingletonPattern<Style>.Instance.style.yBecomeVisible;
+		posFrom.y = waterLevel * Style.Instance.style.yAtFullFilled - Style.Instance.style.yBecomeVisible;
 		Vector3 posTo = posFrom;
 
-		Vector3 scaleFrom = new Vector3(waterLevel * SingletonPattern<Style>.Instance.style.yAtFullFilled, 1, waterLevel * SingletonPattern<Style>.Instance.style.yAtFullFilled);
+		Vector3 scaleFrom = new Vector3(waterLevel * Style.Instance.style.yAtFullFilled, 1, waterLevel * Style.Instance.style.yAtFullFilled);
 		Vector3 scaleTo = new Vector3(1, 1, 1);
 
 		meshFilter.transform.localScale = scaleFrom;
@@ -153,7 +153,7 @@ public class Waterfall : MonoBehaviour
 		// Colors are read once and written back every frame; alpha follows the fill fraction.
 		vertexColors = mesh.colors;
 
-		float yAtFullFilled = SingletonPattern<Style>.Instance.style.yAtFullFilled - SingletonPattern<Style>.Instance.style.yBecomeVisible;
+		float yAtFullFilled = Style.Instance.style.yAtFullFilled - Style.Instance.style.yBecomeVisible;
 		float value = 0;
 
 		// Rises until the top height, yAtFullFilled minus yBecomeVisible; the step is scaled by
@@ -161,7 +161,7 @@ public class Waterfall : MonoBehaviour
 		while (meshFilter.transform.localPosition.y < yAtFullFilled)
 		{
 
-			posTo.y += 0.1f * SingletonPattern<Style>.Instance.style.speedIn * Time.smoothDeltaTime;
+			posTo.y += 0.1f * Style.Instance.style.speedIn * Time.smoothDeltaTime;
 			meshFilter.transform.localPosition = posTo;
 
 			// Fraction of the way to the top, used for both scale and alpha.
@@ -189,7 +189,7 @@ public class Waterfall : MonoBehaviour
 		float waterLevel = transform.parent.GetComponent<ModuleConnector>().GetWaterLevel();
 
 		Vector3 posFrom = meshFilter.transform.localPosition;
-		posFrom.y = waterLevel * SingletonPattern<Style>.Instance.style.yAtFullFilled - SingletonPattern<Style>.Instance.style.yBecomeVisible;
+		posFrom.y = waterLevel * Style.Instance.style.yAtFullFilled - Style.Instance.style.yBecomeVisible;
 		Vector3 posTo = posFrom;
 
 		Vector3 scaleFrom = new Vector3(waterLevel, 1, waterLevel);
@@ -197,14 +197,14 @@ public class Waterfall : MonoBehaviour
 
 		vertexColors = mesh.colors;
 
-		float yAtFullFilled = SingletonPattern<Style>.Instance.style.yAtFullFilled - SingletonPattern<Style>.Instance.style.yBecomeVisible;
+		float yAtFullFilled = Style.Instance.style.yAtFullFilled - Style.Instance.style.yBecomeVisible;
 		float value = 0;
 
 		// Sinks until at or below yBecomeVisible, then hides and returns itself to the pool.
-		while (meshFilter.transform.localPosition.y > SingletonPattern<Style>.Instance.style.yBecomeVisible)
+		while (meshFilter.transform.localPosition.y > Style.Instance.style.yBecomeVisible)
 		{
 
-			posTo.y += -0.1f * SingletonPattern<Style>.Instance.style.speedIn * Time.smoothDeltaTime;
+			posTo.y += -0.1f * Style.Instance.style.speedIn * Time.smoothDeltaTime;
 			meshFilter.transform.localPosition = posTo;
 
 			value = (meshFilter.transform.localPosition.y / yAtFullFilled);

@@ -106,8 +106,8 @@ namespace Water
 			int i = 0;
 			int groupsToIncrementCount = 1;
 
-			float yAtFullFilled = SingletonPattern<Style>.Instance.style.yAtFullFilled;
-			float yBecomeVisible = SingletonPattern<Style>.Instance.style.yBecomeVisible;
+			float yAtFullFilled = Style.Instance.style.yAtFullFilled;
+			float yBecomeVisible = Style.Instance.style.yBecomeVisible;
 
 			// If shape have vertex at the same position as among shapes connector, the usual filling speed will increased to that connector water level
 			int[] connectorsPerVertex = new int[vertices.Length];
@@ -147,7 +147,7 @@ namespace Water
 			while (verticesFilled < vertices.Length)
 			{
 				verticesFilled = 0;
-				float increment = 0.1f * SingletonPattern<Style>.Instance.style.speedIn * Time.smoothDeltaTime;
+				float increment = 0.1f * Style.Instance.style.speedIn * Time.smoothDeltaTime;
 
 				if (debug) Debug.Log("groupsToIncrementCount = " + groupsToIncrementCount);
 
@@ -180,7 +180,7 @@ namespace Water
 							if (j == vertexGroups[i].Length - 1)
 							{
 								yGroup /= vertexGroups[i].Length;
-								if (yGroup > SingletonPattern<Style>.Instance.style.yAt25pFill)
+								if (yGroup > Style.Instance.style.yAt25pFill)
 								{
 									groupsToIncrementCount = (i + 2) > vertexGroups.GetLength(0) ? vertexGroups.GetLength(0) : (i + 2);
 								}
@@ -247,13 +247,13 @@ namespace Water
 			// zero.
 			int verticesDrain = vertexGroups.Length;
 
-			float yAtFullFilled = SingletonPattern<Style>.Instance.style.yAtFullFilled;
+			float yAtFullFilled = Style.Instance.style.yAtFullFilled;
 			int i = 0;
 			int groupsToIncrementCount = 1;
 
 			while (verticesDrain != 0)
 			{
-				float increment = -0.1f * SingletonPattern<Style>.Instance.style.speedIn * Time.smoothDeltaTime;
+				float increment = -0.1f * Style.Instance.style.speedIn * Time.smoothDeltaTime;
 				verticesDrain = 0;
 
 				for (i = 0; i < groupsToIncrementCount; i++)
@@ -334,12 +334,12 @@ namespace Water
 			int i = 0;
 			while (i < vertices.Length)
 			{
-				float increment = SingletonPattern<Style>.Instance.style.speedOut * Time.smoothDeltaTime;
+				float increment = Style.Instance.style.speedOut * Time.smoothDeltaTime;
 				vertices[i].y += increment;
 				// Moves vertices in pairs; an odd vertex count reads past the array.
 				vertices[i + 1].y += increment;
 
-				if (vertices[i].y >= SingletonPattern<Style>.Instance.style.yAtFullFilled)
+				if (vertices[i].y >= Style.Instance.style.yAtFullFilled)
 				{
 					i += 2;
 				}
@@ -367,7 +367,7 @@ namespace Water
 			vertexColors = mesh.colors;
 			for (int i = 0; i < vertices.Length; i++)
 			{
-				vertices[i].y = SingletonPattern<Style>.Instance.style.yAtFullFilled;
+				vertices[i].y = Style.Instance.style.yAtFullFilled;
 				vertexColors[i].a = 1.0f;
 			}
 			mesh.vertices = vertices;
@@ -394,14 +394,14 @@ namespace Water
 		private float CalcWaterAlpha(float vertexY)
 		{
 			// Maps height to alpha: 0 at yBecomeVisible, 1 at yAtFullFilled, negative below.
-			return (vertexY - SingletonPattern<Style>.Instance.style.yBecomeVisible) / (SingletonPattern<Style>.Instance.style.yAtFullFilled - SingletonPattern<Style>.Instance.style.yBecomeVisible);
+			return (vertexY - Style.Instance.style.yBecomeVisible) / (Style.Instance.style.yAtFullFilled - Style.Instance.style.yBecomeVisible);
 		}
 
 		// Getters and setters
 		public float GetWaterLevelForConnector(int connectorIndex)
 		{
 			// Level as a fraction of full height, from the connector's first vertex.
-			return vertices[vertexPerConnector[connectorIndex][0]].y / SingletonPattern<Style>.Instance.style.yAtFullFilled;
+			return vertices[vertexPerConnector[connectorIndex][0]].y / Style.Instance.style.yAtFullFilled;
 		}
 
 		private void OnDrawGizmos()
