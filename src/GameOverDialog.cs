@@ -74,14 +74,14 @@ public class GameOverDialog : MonoBehaviour
 
     public void ShowWinDialog(int chapter, int level, int pStars)
     {
-        if (SceneManager.GetActiveScene().name == "demoscene")
+        if (SceneManager.GetActiveScene().name == Tags.SCENE_GENERATION_ROOM)
             return;
 
         starsCount = pStars;
         starsBg.SetActive(true);
         rectTransform.localPosition = originalPosition;
-        title.text = LanguageManager.Instance.GetTextValue("GameWin" + Random.Range(0, 7));
-        chapterAndLevel.text = Romanizer(chapter) + " - " + LanguageManager.Instance.GetTextValue("Level") + " " + (level + 1);
+        title.text = LanguageManager.Instance.GetTextValue(Tags.LANG_WIN + Random.Range(0, 7));
+        chapterAndLevel.text = Romanizer(chapter) + " - " + LanguageManager.Instance.GetTextValue(Tags.LANG_LEVEL) + " " + (level + 1);
         StartCoroutine(Show());
         StartCoroutine(ShowStars(pStars));
     }
@@ -111,8 +111,8 @@ public class GameOverDialog : MonoBehaviour
         Vector3 origin = originalPosition;
         origin.y += 100;
         rectTransform.localPosition = origin;
-        title.text = LanguageManager.Instance.GetTextValue("GameLoose");
-        chapterAndLevel.text = Romanizer(chapter) + " - " + LanguageManager.Instance.GetTextValue("Level") + " " + (level + 1);
+        title.text = LanguageManager.Instance.GetTextValue(Tags.LANG_LOOSE);
+        chapterAndLevel.text = Romanizer(chapter) + " - " + LanguageManager.Instance.GetTextValue(Tags.LANG_LEVEL) + " " + (level + 1);
         StartCoroutine(Show());
     }
 

@@ -71,7 +71,7 @@ public class LevelLoader : MonoBehaviour
 	void Update () {
         if (Input.GetKeyUp(KeyCode.Escape))
         {
-            if (SceneManager.GetActiveScene().name.Equals("Menu"))
+            if (SceneManager.GetActiveScene().name.Equals(Tags.SCENE_MENU))
             {
                 Application.Quit();
             }
@@ -189,10 +189,10 @@ public class LevelLoader : MonoBehaviour
     {
         switch (name)
         {
-            case "Menu":
+            case Tags.SCENE_MENU:
                 yield break;
 
-            case "LevelScene":
+            case Tags.SCENE_GAME:
                 yield return StartCoroutine(LoadEnvironmentFromPrefab());
                 break;
         }
@@ -205,7 +205,7 @@ public class LevelLoader : MonoBehaviour
         if (SceneController.Instance != null)
         {
             //Scene Loading
-            SceneController.Instance.FadeAndLoadScene("LevelScene");
+            SceneController.Instance.FadeAndLoadScene(Tags.SCENE_GAME);
         }
     }
 
@@ -216,14 +216,14 @@ public class LevelLoader : MonoBehaviour
 
         switch (name)
         {
-            case "Menu":
+            case Tags.SCENE_MENU:
                 if (MenuLoadedEvent != null)
                 {
                     MenuLoadedEvent();
                 }
                 break;
 
-            case "LevelScene":
+            case Tags.SCENE_GAME:
                 if (LevelSceneLoadedEvent != null)
                 {
                     LevelSceneLoadedEvent();
@@ -247,7 +247,7 @@ public class LevelLoader : MonoBehaviour
     IEnumerator LoadMenu(float delay)
     {
         yield return new WaitForSeconds(delay);
-        SceneController.Instance.FadeAndLoadScene("Menu");
+        SceneController.Instance.FadeAndLoadScene(Tags.SCENE_MENU);
     }
     #endregion
 }

@@ -39,14 +39,14 @@ public class SoundManager : MonoBehaviour
         get
         {
             // Sound counts as on when no preference is stored.
-            return PlayerPrefs.GetInt("sound", 1) == 1 ? true : false;
+            return PlayerPrefs.GetInt(Tags.SOUND_ON, 1) == 1 ? true : false;
         }
         private set
         {
             if (value == true)
-                PlayerPrefs.SetInt("sound", 1);
+                PlayerPrefs.SetInt(Tags.SOUND_ON, 1);
             else
-                PlayerPrefs.SetInt("sound", 0);
+                PlayerPrefs.SetInt(Tags.SOUND_ON, 0);
         }
     }
 
@@ -98,10 +98,10 @@ public class SoundManager : MonoBehaviour
     {
         switch(obj)
         {
-            case "LevelScene":
+            case Tags.SCENE_GAME:
                 StopEfxAudioSources();
                 break;
-            case "Menu":
+            case Tags.SCENE_MENU:
                 break;
         }
     }

@@ -13,13 +13,13 @@ public class TutorialManager : MonoBehaviour
 
     public bool Tutorial
     {
-        get { return PlayerPrefs.GetInt("tutorial", 1) == 1 ? true : false; }
+        get { return PlayerPrefs.GetInt(Tags.TUTORIAL, 1) == 1 ? true : false; }
         set
         {
             if (value)
-                PlayerPrefs.SetInt("tutorial", 1);
+                PlayerPrefs.SetInt(Tags.TUTORIAL, 1);
             else
-                PlayerPrefs.SetInt("tutorial", 0);
+                PlayerPrefs.SetInt(Tags.TUTORIAL, 0);
         }
     }
 

@@ -48,7 +48,7 @@ public class UnlockForFree : MonoBehaviour
             }
             yield return null;
         }
-        if (counter == 3)
+        if (counter == tapsToUnlock)
             UnlockAllChapters();
     }
 
