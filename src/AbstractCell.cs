@@ -26,8 +26,7 @@ public abstract class AbstractCell : MonoBehaviour
 
     public virtual void OnDrawGizmos()
     {
-        Vector3 shift = new Vector3();
-        shift = transform.position;
+        Vector3 shift = transform.position;
         // Gizmo sphere drawn half a unit above the cell; subclasses set its color first.
         shift.y += 0.5f;
         Gizmos.DrawSphere(shift, .25f);

@@ -205,8 +205,7 @@ public class BoardManager : MonoBehaviour
         List<ScriptableObjStruct> LevelGrid = new List<ScriptableObjStruct>();
         for (int i = 0; i < boardCellList.Count; i++)
         {
-            ScriptableObjStruct scriptableObjStruct;
-            scriptableObjStruct = new ScriptableObjStruct();
+            ScriptableObjStruct scriptableObjStruct = new ScriptableObjStruct();
             // Alignment is added back to recover grid coordinates, the inverse of loading.
             scriptableObjStruct.Position = boardCellList[i].transform.localPosition + alignmentIncVector;
             scriptableObjStruct.Rotation = boardCellList[i].transform.localEulerAngles;

@@ -50,7 +50,7 @@ public class Chapter : MonoBehaviour
     {
         var manager = SaveManager.Instance;
         var chaptersData = manager.ChaptersData;
-        LevelsData levelState = new LevelsData();
+        LevelsData levelState;
         if (chaptersData != null && chaptersData.Count > chapterNumber)
         {
 

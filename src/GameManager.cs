@@ -54,7 +54,7 @@ public class GameManager : MonoBehaviour
         gameModeManager.GameOverEvent += OnGameLoose;
         gameModeManager.WinGameEvent += OnWinGame;
         // The generation room runs at once; normal levels start not running.
-        gameRunning = IsGenerationRoom ? true : false;
+        gameRunning = IsGenerationRoom;
 	}
 
     void Update()

@@ -200,7 +200,7 @@ public class GameModeManager : MonoBehaviour
     /// </summary>
     LevelStateEnum CalculateStars(int attemptsCount, int max)
     {
-        float normalized = (float)attemptsCount / (float)max;
+        float normalized = (float)attemptsCount / max;
         if (normalized >= .4f)
         {
             return LevelStateEnum.ThreeStars;

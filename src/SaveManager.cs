@@ -45,11 +45,11 @@ public class SaveManager : MonoBehaviour
         get
         {
             // A missing key counts as a first start.
-            return PlayerPrefs.GetInt(Tags.FIRST_START, 1) == 1 ? true : false;
+            return PlayerPrefs.GetInt(Tags.FIRST_START, 1) == 1;
         }
         set
         {
-            if (value == true)
+            if (value)
                 PlayerPrefs.SetInt(Tags.FIRST_START, 1);
             else
                 PlayerPrefs.SetInt(Tags.FIRST_START, 0);
@@ -206,7 +206,6 @@ public class SaveManager : MonoBehaviour
         if (saves != null)
         {
             chaptersData = saves.ChaptersData;
-            return;
         }
     }
 

@@ -149,8 +149,6 @@ public class SceneController : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        int levelNum = LevelLoader.Instance.LevelNumber;
-        int chapterNum = SaveManager.Instance.CurrentChapterNum;
         // Logs the level and chapter in play when the app closes.
         FirebaseAnalytics.LogEvent("App quit",
         "level_name", "level: " + LevelLoader.Instance.LevelNumber + ", chapter: " + SaveManager.Instance.CurrentChapterNum);

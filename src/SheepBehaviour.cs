@@ -19,8 +19,8 @@ public class SheepBehaviour : MonoBehaviour {
         // Random whole offset from 1 to 9 gives a cycle offset from 0.1 to 0.9 and a start delay,
         // so sheep do not move in step.
         var offset = Random.Range(1, 10);
-        animator.SetFloat(cycleOffsetHash, (float)(offset) / 10);
-        StartCoroutine(Turn((float)(offset) / 10, false));
+        animator.SetFloat(cycleOffsetHash, offset / 10f);
+        StartCoroutine(Turn(offset / 10f, false));
         toWalkOrNot = ToWalkOrNotToWalk(offset);
         StartCoroutine(toWalkOrNot);
     }

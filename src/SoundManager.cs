@@ -39,11 +39,11 @@ public class SoundManager : MonoBehaviour
         get
         {
             // Sound counts as on when no preference is stored.
-            return PlayerPrefs.GetInt(Tags.SOUND_ON, 1) == 1 ? true : false;
+            return PlayerPrefs.GetInt(Tags.SOUND_ON, 1) == 1;
         }
         private set
         {
-            if (value == true)
+            if (value)
                 PlayerPrefs.SetInt(Tags.SOUND_ON, 1);
             else
                 PlayerPrefs.SetInt(Tags.SOUND_ON, 0);

@@ -13,7 +13,7 @@ public class TutorialManager : MonoBehaviour
 
     public bool Tutorial
     {
-        get { return PlayerPrefs.GetInt(Tags.TUTORIAL, 1) == 1 ? true : false; }
+        get { return PlayerPrefs.GetInt(Tags.TUTORIAL, 1) == 1; }
         set
         {
             if (value)
@@ -57,7 +57,7 @@ public class TutorialManager : MonoBehaviour
             ShapeTutorialAnimator shapePulseAnimator = shape.meshFilter.GetComponent<ShapeTutorialAnimator>();
             if (shapePulseAnimator != null)
             {
-                shapePulseAnimator.GetComponent<ShapeTutorialAnimator>().StopImmediatelyPulseAnimation();
+                shapePulseAnimator.StopImmediatelyPulseAnimation();
                 shapePulseAnimator.enabled = false;
             }
         }
@@ -79,7 +79,7 @@ public class TutorialManager : MonoBehaviour
         ShapeTutorialAnimator shapePulseAnimator = shape.meshFilter.GetComponent<ShapeTutorialAnimator>();
         if(shapePulseAnimator == null)
             shapePulseAnimator = shape.meshFilter.gameObject.AddComponent<ShapeTutorialAnimator>();
-        shapePulseAnimator.GetComponent<ShapeTutorialAnimator>().StartPulseAnimation();
+        shapePulseAnimator.StartPulseAnimation();
     }
 
 }

@@ -10,8 +10,6 @@ namespace UnityStandardAssets.Water
     public class WaterBasic : MonoBehaviour
     {
 
-        public WaterBasic() { }
-
         #region Unity methods
 
         void Update()
@@ -48,8 +46,6 @@ namespace UnityStandardAssets.Water
     [RequireComponent(typeof(WaterBase))]
     public class Displace : MonoBehaviour
     {
-        public Displace() { }
-
         public void Awake()
         {
             // Applies the keyword state once from the enabled flag, because OnEnable is not called
@@ -79,7 +75,6 @@ namespace UnityStandardAssets.Water
     [RequireComponent(typeof(WaterBase))]
     public class GerstnerDisplace : Displace
     {
-        public GerstnerDisplace() { }
     }
 
     /// <summary>
